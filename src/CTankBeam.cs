@@ -138,7 +138,7 @@ public class CTankBeam : CTankBase {
 
 		Vector3 vNormalDir = Constants.GetDirectionByInt(m_nDirection);
 		GameObject objBullet = null;
-		if(m_emType == EM_Type.EM_Type_Self)
+		if(m_emType == EM_TankType.EM_TankType_Self)
 			objBullet = Instantiate(m_objBullet, this.transform.position + vNormalDir * 0.1f + Vector3.up * 0.5f, Quaternion.identity) as GameObject;
 		else
 			objBullet = Instantiate(m_objEnemyBullet, this.transform.position + vNormalDir * 0.1f + Vector3.up * 0.5f, Quaternion.identity) as GameObject;

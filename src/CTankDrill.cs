@@ -195,7 +195,7 @@ public class CTankDrill : CTankBase {
 		
 		Vector3 vNormalDir = Constants.GetDirectionByInt(m_nDirection);
 		GameObject objBullet = null;
-		if (m_emType == EM_Type.EM_Type_Self)
+		if (m_emType == EM_TankType.EM_TankType_Self)
 			objBullet = Instantiate(m_objBullet, transform.position + vNormalDir * 0.1f + Vector3.up * 0.5f,
 			                       Quaternion.identity) as GameObject;
 		else

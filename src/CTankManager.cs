@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System;
 using System.Runtime.InteropServices;
 using System.Xml.Linq;
-using JsonFx.Json;
 
 /// <summary>
 /// Process-wide singleton that owns the player tank and the enemy tanks keyed by Guid. A battle

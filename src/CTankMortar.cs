@@ -120,7 +120,7 @@ public class CTankMortar : CTankBase
         if (fCurStorageTime > fMinStorageTime)
         {
             FireStorageBullet();
-            // A charged shot clears the attack cooldown, so a normal shot can follow at once.
+            // A charged shot restarts the normal-fire cooldown.
             m_fAtkCD = 0f;
         }
         else

@@ -1,7 +1,5 @@
 using UnityEngine;
 using System;
-using ElteNo.Pool;
-using ElteNo.Scene;
 
 /// <summary>
 /// Battle terrain block: takes bullet damage or hit counts, swaps to wear meshes, fades tanks
@@ -136,7 +134,7 @@ public class CTerrainBase : MonoBehaviour
         bool btankType = collisionInfo.gameObject.GetComponent<CTankBase>() != null;
         // Self-protected blocks ignore bullets fired by the player side.
         if (bBulletType
-            && bu.m_emBulletType == CTankBase.EM_TankType.EM_TankType_Self//自身发射子弹
+            && bu.m_emBulletType == CBullet.EM_BulletType.EM_BulletType_Self//自身发射子弹
             && bSelfProtect)
         {
             return;
