@@ -1,0 +1,9 @@
+// Skeleton: behaviour to be written.
+using UnityEngine;
+
+public class CBulletFissionCyclotron : CBullet
+{
+    public int nCyclotronLev;
+    public int nFission;
+    public bool bMulti;
+}

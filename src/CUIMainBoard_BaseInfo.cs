@@ -1,0 +1,9 @@
+// Skeleton: behaviour to be written.
+using UnityEngine;
+
+public class CUIMainBoard_BaseInfo : MonoBehaviour
+{
+    public void InitBaseInfo()
+    {
+    }
+}

@@ -1,0 +1,7 @@
+// Skeleton: behaviour to be written.
+using UnityEngine;
+
+public class StorageEffectColor : MonoBehaviour
+{
+    public float gradient;
+}
