@@ -27,6 +27,7 @@ public class GameFixture : IDisposable
         Server.Start(Port);
         Environment.SetEnvironmentVariable("TANK_SERVER_URL", "http://127.0.0.1:" + Port + "/");
         Application.dataPath = Path.Combine(Path.GetTempPath(), "tank-tests-" + Guid.NewGuid().ToString("N"), "Assets");
+        Directory.CreateDirectory(CGameDataMgr.PATH_DATA);
     }
 
     public void Dispose()
@@ -48,10 +49,14 @@ public class GameFixture : IDisposable
         CStartHelperMgr.Instance.nStartHelpProgress = 0;
     }
 
-    /// <summary>Resets, creates the scene root with GameMain and runs frames until the profile is loaded.</summary>
+    /// <summary>
+    /// Resets, creates the scene root with GameMain and runs frames until the profile is loaded. The saved account is
+    /// removed first, so each start logs in a new player.
+    /// </summary>
     public static void StartGame()
     {
         Reset();
+        File.Delete(CGameDataMgr.PATH_DATA + CGameDataMgr.FILE_ACCOUNT);
         new GameObject("GameMain").AddComponent<GameMain>();
         for (int i = 0; i < 20 && CPlayerInfo.Instance.Name == string.Empty; i++)
             StandIn.Tick(StandIn.FrameTime);
