@@ -98,6 +98,7 @@ public class CTankShowSlot : MonoBehaviour
                 }
                 break;
             case EM_STATE.STORGE_SHOOT:
+                StorageUpdate(fDelta);
                 if (m_fStateTime <= 0)
                 {
                     m_emState = EM_STATE.NORMAL_SHOOT;
@@ -110,7 +111,6 @@ public class CTankShowSlot : MonoBehaviour
                     moveVal = 0;
                     transform.localPosition = Vector3.zero;
                 }
-                StorageUpdate(fDelta);
                 break;
         }
 
