@@ -46,30 +46,33 @@ public class CUIManager
 
     public void CreateUI(EM_UIList ui, bool show = true, object param = null, LoadCallback callback = null)
     {
-        if (GetUIComponent<CUIBase>(ui) == null)
+        if (GetUIComponent<CUIBase>(ui) != null)
         {
-            if (m_objRoot == null)
-            {
-                m_objRoot = new GameObject("UIRoot");
-                m_objRoot.layer = LayerMask.NameToLayer("UI");
-                Object.DontDestroyOnLoad(m_objRoot);
-            }
-
-            string name = ui.ToString().Substring("EM_UIList_".Length);
-            GameObject obj = Object.Instantiate(Resources.Load("UI/" + name)) as GameObject;
-            obj.name = name;
-            obj.transform.parent = m_objRoot.transform;
-            obj.transform.localPosition = Vector3.zero;
-            CUIBase pUI = obj.GetComponent<CUIBase>();
-            m_dicUI[ui] = pUI;
-            pUI.LoadComplete(param);
-            if (callback != null)
-            {
-                callback(pUI);
-            }
+            SetUIVisible(ui, show);
+            return;
         }
 
+        if (m_objRoot == null)
+        {
+            m_objRoot = new GameObject("UIRoot");
+            m_objRoot.layer = LayerMask.NameToLayer("UI");
+            Object.DontDestroyOnLoad(m_objRoot);
+        }
+
+        string name = ui.ToString().Substring("EM_UIList_".Length);
+        GameObject obj = Object.Instantiate(Resources.Load("UI/" + name)) as GameObject;
+        obj.name = name;
+        obj.transform.parent = m_objRoot.transform;
+        obj.transform.localPosition = Vector3.zero;
+        CUIBase pUI = obj.GetComponent<CUIBase>();
+        m_dicUI[ui] = pUI;
+        // A new window is shown or hidden before LoadComplete runs; CUIBillboard relies on this order.
         SetUIVisible(ui, show);
+        pUI.LoadComplete(param);
+        if (callback != null)
+        {
+            callback(pUI);
+        }
     }
 
     public void SetUIVisible(EM_UIList ui, bool visible)
