@@ -77,8 +77,7 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
-        public string lastTrigger;
-        public void SetTrigger(string name) { lastTrigger = name; }
+        public void SetTrigger(string name) { }
     }
 
     public class ParticleSystem : Component
@@ -107,8 +106,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Transform transform;
-        public Vector3 point;
-        public float distance;
     }
 
     public struct LayerMask
@@ -134,7 +131,7 @@ namespace UnityEngine
                 StandIn.Bounds(box, out min, out max);
                 float t0 = 0, t1 = distance;
                 if (Slab(origin.x, d.x, min.x, max.x, ref t0, ref t1) && Slab(origin.y, d.y, min.y, max.y, ref t0, ref t1) && Slab(origin.z, d.z, min.z, max.z, ref t0, ref t1))
-                    hits.Add(new RaycastHit { transform = box.transform, distance = t0, point = origin + d * t0 });
+                    hits.Add(new RaycastHit { transform = box.transform });
             }
             return hits.ToArray();
         }
@@ -158,7 +155,6 @@ namespace UnityEngine
 
         public string error { get; private set; }
         public byte[] bytes { get; private set; }
-        public bool isDone { get { return m_task.IsCompleted; } }
 
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {

@@ -200,7 +200,7 @@ namespace UnityEngine
             if (value != null) value.m_children.Add(this);
         }
 
-        public Vector3 lossyScale { get { return m_parent == null ? m_localScale : Vector3.Scale(m_parent.lossyScale, m_localScale); } }
+        internal Vector3 lossyScale { get { return m_parent == null ? m_localScale : Vector3.Scale(m_parent.lossyScale, m_localScale); } }
 
         public Vector3 position
         {
@@ -218,13 +218,13 @@ namespace UnityEngine
         public Vector3 right { get { return rotation * Vector3.right; } }
         public Vector3 up { get { return rotation * Vector3.up; } }
 
-        public Vector3 TransformPoint(Vector3 p)
+        internal Vector3 TransformPoint(Vector3 p)
         {
             Vector3 local = m_localPosition + m_localRotation * Vector3.Scale(m_localScale, p);
             return m_parent == null ? local : m_parent.TransformPoint(local);
         }
 
-        public Vector3 InverseTransformPoint(Vector3 p)
+        internal Vector3 InverseTransformPoint(Vector3 p)
         {
             if (m_parent != null) p = m_parent.InverseTransformPoint(p);
             Vector3 v = Quaternion.Inverse(m_localRotation) * (p - m_localPosition);
