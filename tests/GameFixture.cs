@@ -33,6 +33,7 @@ public class GameFixture : IDisposable
     public void Dispose()
     {
         Server.Stop();
+        Directory.Delete(Path.GetDirectoryName(Application.dataPath), true);
     }
 
     /// <summary>Empties the scene and the game's singletons, as a fresh start of the game would.</summary>
