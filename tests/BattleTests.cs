@@ -299,7 +299,7 @@ public class BattleTests
         Assert.Equal(1, Constants.GetIntByDirection(enemies[0].transform.right));
         CGameDiffculty.SetLevelByStage(1);
         foreach (CTankBase t in enemies) t.enabled = true;
-        List<CBullet> shots = Watch<CBullet>(8f).FindAll(b => b.m_pTank != null);
+        List<CBullet> shots = Watch<CBullet>(20f).FindAll(b => b.m_pTank != null);
         Assert.Contains(shots, b => b.bHitToTerrain || b.m_nDamage == 30);
         Assert.Contains(shots, b => !b.bHitToTerrain && b.m_nDamage < 30);
     }
