@@ -781,10 +781,12 @@ public class CPlayerInfo
     {
         // Combat row is looked up by tank ID and the owned level, so levelling changes the base
         // value.
-        CTBLInfo.ST_Tank tankInfo = CTBLInfo.Inst.GetTank(CurTank, GetTankInfo(CurTank).nLev);
+        CTankInfo curTankInfo = GetTankInfo(CurTank);
+        CTBLInfo.ST_Tank tankInfo = curTankInfo == null ? null : CTBLInfo.Inst.GetTank(CurTank, curTankInfo.nLev);
         if(tankInfo == null)
         {
-            // No table row for this tank and level gives 0, without adding equipment combat.
+            // An unowned current tank, or no table row for this tank and level, gives 0, without
+            // adding equipment combat.
             return 0;
         }
         int totalCombat = tankInfo.nCombat;

@@ -102,6 +102,7 @@ public class Server : MonoBehaviour
         if (www.error != null)
         {
             Debug.LogError("Request:\n" + (SERVER_URL.IndexOf('?') == -1 ? SERVER_URL + '?' : SERVER_URL + '&') + "method=" + data + "\n" + www.error);
+            CUIManager.Inst.SetUIVisible(CUIManager.EM_UIList.EM_UIList_Loading, false);
             ProcessError(new Exception(www.error));
             yield break;
         }
@@ -109,10 +110,10 @@ public class Server : MonoBehaviour
         string response = Encoding.GetEncoding("UTF-8").GetString(www.bytes, 0, www.bytes.Length);
         Debug.Log("Request:\n" + (SERVER_URL.IndexOf('?') == -1 ? SERVER_URL + '?' : SERVER_URL + '&') + "method=" + data + "\nServer response:\n" + response);
 
+        CUIManager.Inst.SetUIVisible(CUIManager.EM_UIList.EM_UIList_Loading, false);
         if (onDataDlg != null)
         {
             JSONNode json = JSON.Parse(response);
-            CUIManager.Inst.SetUIVisible(CUIManager.EM_UIList.EM_UIList_Loading, false);
             if (ProcessMsg(json))
             {
                 try

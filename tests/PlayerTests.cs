@@ -95,6 +95,7 @@ public class PlayerTests
     public void EquipmentGainsCombatAndQueries()
     {
         CPlayerInfo p = CPlayerInfo.Instance;
+        Assert.Equal(0, p.GetCurCombat());
         p.AddNewTank(1, 2);
         p.CurTank = 1;
         p.AddEquip("g1", 1001, 3, 0, true);

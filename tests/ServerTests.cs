@@ -32,6 +32,10 @@ public class ServerTests
         Assert.Null(Window(CUIManager.EM_UIList.EM_UIList_Loading));
         Assert.Equal(4, reply["friendList"].Count);
         Assert.Null(BoxText());
+
+        Server.Instance.SendToPlayer("friend_list", null);
+        StandIn.Tick(StandIn.FrameTime);
+        Assert.Null(Window(CUIManager.EM_UIList.EM_UIList_Loading));
     }
 
     [Fact]
@@ -85,6 +89,7 @@ public class ServerTests
             GameFixture.Server.Start(GameFixture.Port);
         }
         Assert.Equal(CStringMgr.GetSString(CStringMgr.CONTENT.Common_ServerDisconnect), BoxText());
+        Assert.Null(Window(CUIManager.EM_UIList.EM_UIList_Loading));
     }
 
     [Fact]
