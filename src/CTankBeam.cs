@@ -54,10 +54,10 @@ public class CTankBeam : CTankBase {
 	}
 
 	public override void ForceContinueFire(){
-		fCurStorageTime = fMinStorageTime;
 		if (m_bForceStorage) {
 			this.OverContinueFire ();
 		}
+		fCurStorageTime = fMinStorageTime;
 		m_bForceStorage = true;
 		// The forced hold time is drawn from [0, max - min), which is 0 to 4.2 s with the
 		// defaults.

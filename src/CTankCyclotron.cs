@@ -52,10 +52,10 @@ public class CTankCyclotron : CTankBase {
 	}
 
 	public override void ForceContinueFire(){
-		fCurStorageTime = fMinStorageTime;
 		if (m_bForceStorage) {
 			this.OverContinueFire ();
 		}
+		fCurStorageTime = fMinStorageTime;
 		m_bForceStorage = true;
 		m_fForceStorageTime = UnityEngine.Random.RandomRange (0f, this.fMaxStorageTime - this.fMinStorageTime);
 	}

@@ -103,11 +103,11 @@ public class CTankMortar : CTankBase
     /// </summary>
     public override void ForceContinueFire()
     {
-        fCurStorageTime = fMinStorageTime;
         if (m_bForceStorage)
         {
             OverContinueFire();
         }
+        fCurStorageTime = fMinStorageTime;
         m_bForceStorage = true;
         m_fForceStorageTime = Random.RandomRange(0, fMaxStorageTime - fMinStorageTime);
     }
@@ -230,6 +230,12 @@ public class CTankMortar : CTankBase
             bullet.emBoomType = CBulletMortar.EM_BOOMTYPE.ONE;
         }
         m_listBullets.Add(bullet);
+    }
+
+    public override void Dead(bool real = false)
+    {
+        ClearStorage();
+        base.Dead(real);
     }
 
     private void ClearStorage()

@@ -99,12 +99,12 @@ public class CTankRapid : CTankBase
 
     public override void ForceContinueFire()
     {
-        fCurStorageTime = fMinStorageTime;
         if (m_bForceStorage)
         {
             OverContinueFire();
             m_fAtkCD = 0;
         }
+        fCurStorageTime = fMinStorageTime;
         m_bForceStorage = true;
         m_fForceStorageTime = Random.RandomRange(0, fMaxStorageTime - fMinStorageTime);
     }

@@ -390,7 +390,7 @@ public class CTankShow : MonoBehaviour
             case CTankShowSlot.EM_STORGE.Drill:
                 if (currEvent == Event.StorageLeft)
                 {
-                    bullte.transform.LookAt(bullte.m_vDirection);
+                    bullte.transform.LookAt(bullte.transform.position + bullte.m_vDirection);
                 }
                 // The Drill bullet stays at the muzzle and travels with the tank as its child.
                 bullte.m_fSpeed = 0;

@@ -260,7 +260,7 @@ public class CTankShowSlot : MonoBehaviour
             case EM_STORGE.Drill:
                 // 0.67 s matches the time the Drill lunge takes to reach 720.
                 objBullet.GetComponent<DestoryThinTimed>().m_fDestoryTime = 0.67f;
-                objBullet.transform.LookAt(Vector3.left);
+                objBullet.transform.LookAt(objBullet.transform.position + Vector3.left);
                 break;
         }
     }

@@ -65,7 +65,7 @@ public class CTerrainTower : CTerrainBase
     {
         if (bCheckDirection)
         {
-            transform.transform.rotation = Quaternion.Slerp(gameObject.transform.rotation, Quaternion.Euler(0, m_nDirection * 90, 0), m_fRonateSpeed * Time.fixedDeltaTime);
+            transform.transform.rotation = Quaternion.Slerp(gameObject.transform.rotation, Quaternion.Euler(0, m_nDirection * 90, 0), m_fRonateSpeed * Time.deltaTime);
         }
 
         if (!BattleScene.Instance.IsStarted() || BattleScene.Instance.IsGameOver)

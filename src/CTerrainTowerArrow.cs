@@ -146,7 +146,7 @@ public class CTerrainTowerArrow : CTerrainTower {
     {
         Vector3 dir = CTankManager.Instance.Self.transform.position - transform.position;
         Vector3 realtive = new Vector3(dir.x, 0, dir.z);
-        transform.transform.rotation = Quaternion.Slerp(transform.rotation, Quaternion.LookRotation(realtive), m_fRonateSpeed * Time.fixedDeltaTime);
+        transform.transform.rotation = Quaternion.Slerp(transform.rotation, Quaternion.LookRotation(realtive), m_fRonateSpeed * Time.deltaTime);
     }
 
     protected virtual void CreateSign(Vector3 vPos)

@@ -35,7 +35,7 @@ public class CTerrainTowerMissile : CTerrainTower {
         bulletScript.m_emBulletType = CBullet.EM_BulletType.EM_BulletType_Enemy;
         bulletScript.m_nLevel = 1;
         bulletScript.m_pTank = null;
-        bulletScript.m_nDamage = 100;
+        bulletScript.m_nDamage = m_nDamage;
         bulletScript.m_bRandomPos = bRandomPos;
     }
 

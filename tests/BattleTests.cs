@@ -285,6 +285,13 @@ public class BattleTests
         StandIn.Run(1.5f);
         Assert.Equal(new[] { 60f - 35, 50f - 35, 60f }, enemies.Select(e => e.m_fHP));
         Assert.DoesNotContain(All<Transform>(), t => t.name == "Sign(Clone)");
+
+        // a forced charge asked for again while the last one is pending fires that one charged
+        CTankBase self = CTankManager.Instance.Self;
+        self.ForceContinueFire();
+        self.ContinueFire();
+        self.ForceContinueFire();
+        Assert.NotEmpty(All<CBulletMortar>());
     }
 
     [Fact]
@@ -437,7 +444,7 @@ public class BattleTests
         Assert.True(rapid[3] - rapid[2] > 2f);
         Assert.Contains(shots["TowerMissile(Clone)"], s => s is CBulletMissile);
         Assert.True(signed);
-        Assert.Equal(new[] { 25f, 100f }, hits.OrderBy(h => h));
+        Assert.Equal(new[] { 25f, 25f }, hits);
 
         int count = CTerrainManager.Instance.GetTerrainTowerCount();
         CTerrainTower tower = towers["TowerLimitDir(Clone)"];
