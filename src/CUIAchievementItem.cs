@@ -71,16 +71,16 @@ public class CUIAchievementItem : MonoBehaviour {
         else if (questInfo.progress < questInfo.param)
         {
             txtStage.text = CStringMgr.Instance.GetCommonString(140);
-            backGroup.color = receive.backGroup;
-            txtStage.color = receive.stage;
-            stageBG.color = receive.stageBG;
+            backGroup.color = notFinished.backGroup;
+            txtStage.color = notFinished.stage;
+            stageBG.color = notFinished.stageBG;
         }
         else
         {
             txtStage.text = CStringMgr.Instance.GetCommonString(139);
-            backGroup.color = notFinished.backGroup;
-            txtStage.color = notFinished.stage;
-            stageBG.color = notFinished.stageBG;
+            backGroup.color = receive.backGroup;
+            txtStage.color = receive.stage;
+            stageBG.color = receive.stageBG;
         }
         txtTittle.text = pAchievement.strTitle;
         txtQuestDes.text = pAchievement.strQuestDes;

@@ -166,8 +166,8 @@ public class CUICommonRankList : CUIBase
             }
             CUIMainBoardListInfo pInfo1 = t1.ele.GetComponent<CUIMainBoardListInfo>();
             CUIMainBoardListInfo pInfo2 = t2.ele.GetComponent<CUIMainBoardListInfo>();
-            // Ascending by score, so the lowest score is listed first.
-            return pInfo1.Score - pInfo2.Score;
+            // Descending by score, so the highest score is listed first.
+            return pInfo2.Score - pInfo1.Score;
         }
     }
 }

@@ -111,6 +111,9 @@ public class CUIQuestAndAchievement : CUIBase
         CQuest.ST_QuestInfo[] info = CQuest.Instance.GetAchievement();
 
 		int nChildCnt = gridAchievement.GetItemCount ();
+		// Rows beyond the list, left from a longer one, are hidden.
+		for (int i = info.Length; i < nChildCnt; i++)
+			NGUITools.SetActive(gridAchievement.GetItemByIdx(i).ele, false);
 
 		for (int i = 0, imax = info.Length; i < imax; i++)
 		{

@@ -168,11 +168,11 @@ public class UIGrid : UIWidgetContainer
         for (int i = 0; i < transform.childCount; ++i)
         {
             Transform t = transform.GetChild(i);
-            t.name = t.name + "_" + i;
             if (t)
             {
                 if (!hideInactive || NGUITools.GetActive(t.gameObject))
                 {
+                    t.name = t.name + "_" + i;
                     ChildList.Add(t);
                 }
             }

@@ -115,7 +115,7 @@ public class ScreenTests
         Assert.False(list.m_uiTogglePK.value);
         Assert.Equal(4, list.m_uiGridList.GetItemCount());
         Assert.True(extra[0] == null && extra[1] == null);
-        int[] scores = { 5, 8, 15, 40 };
+        int[] scores = { 40, 15, 8, 5 };
         for (int i = 0; i < 4; i++)
         {
             Assert.Equal(scores[i], Row<CUIMainBoardListInfo>(list.m_uiGridList, i).Score);
@@ -193,7 +193,7 @@ public class ScreenTests
         CUIAchievementItem ach = Row<CUIAchievementItem>(win.gridAchievement, 0);
         Assert.Equal("Veteran", ach.txtTittle.text);
         Assert.Equal("Claim", ach.txtStage.text);
-        Assert.Equal(ach.notFinished.stage, ach.txtStage.color);
+        Assert.Equal(ach.receive.stage, ach.txtStage.color);
         Assert.Equal("In progress", Row<CUIAchievementItem>(win.gridAchievement, 1).txtStage.text);
         Assert.Equal("Claimed", Row<CUIAchievementItem>(win.gridAchievement, 2).txtStage.text);
         Assert.Equal(0, Row<CUIAchievementItem>(win.gridAchievement, 2).progress.value);
@@ -206,5 +206,11 @@ public class ScreenTests
         Assert.Equal(ach.completed.backGroup, ach.backGroup.color);
         Touch(ach);
         Assert.Equal(320, CPlayerInfo.Instance.Gold);
+
+        // a shorter list on a resync hides the rows left over
+        GameFixture.Server.GetPlayer(CPlayerInfo.Instance.PlayerID)["_achievements"].AsArray().RemoveAt(2);
+        win.SyncRefreshUI();
+        StandIn.Run(0.1f);
+        Assert.False(Row<CUIAchievementItem>(win.gridAchievement, 2).gameObject.activeSelf);
     }
 }
