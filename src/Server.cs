@@ -98,11 +98,11 @@ public class Server : MonoBehaviour
 
         WWW www = new WWW(SERVER_URL, Encoding.UTF8.GetBytes(data), headers);
         yield return www;
+        CUIManager.Inst.SetUIVisible(CUIManager.EM_UIList.EM_UIList_Loading, false);
 
         if (www.error != null)
         {
             Debug.LogError("Request:\n" + (SERVER_URL.IndexOf('?') == -1 ? SERVER_URL + '?' : SERVER_URL + '&') + "method=" + data + "\n" + www.error);
-            CUIManager.Inst.SetUIVisible(CUIManager.EM_UIList.EM_UIList_Loading, false);
             ProcessError(new Exception(www.error));
             yield break;
         }
@@ -110,7 +110,6 @@ public class Server : MonoBehaviour
         string response = Encoding.GetEncoding("UTF-8").GetString(www.bytes, 0, www.bytes.Length);
         Debug.Log("Request:\n" + (SERVER_URL.IndexOf('?') == -1 ? SERVER_URL + '?' : SERVER_URL + '&') + "method=" + data + "\nServer response:\n" + response);
 
-        CUIManager.Inst.SetUIVisible(CUIManager.EM_UIList.EM_UIList_Loading, false);
         if (onDataDlg != null)
         {
             JSONNode json = JSON.Parse(response);
