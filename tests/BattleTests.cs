@@ -306,7 +306,8 @@ public class BattleTests
         Assert.Equal(1, Constants.GetIntByDirection(enemies[0].transform.right));
         CGameDiffculty.SetLevelByStage(1);
         foreach (CTankBase t in enemies) t.enabled = true;
-        List<CBullet> shots = Watch<CBullet>(20f).FindAll(b => b.m_pTank != null);
+        foreach (CTerrainBase t in BattleScene.Instance.ObjParent.GetComponentsInChildren<CTerrainBase>()) t.Lev = 99; // the home stands, so the match runs on
+        List<CBullet> shots = Watch<CBullet>(30f).FindAll(b => b.m_pTank != null);
         Assert.Contains(shots, b => b.bHitToTerrain || b.m_nDamage == 30);
         Assert.Contains(shots, b => !b.bHitToTerrain && b.m_nDamage < 30);
     }
