@@ -109,6 +109,7 @@ public class CTankShow : MonoBehaviour
     /// </summary>
     public void ReStart()
     {
+        ClearStorageEffect();
         currEvent = Event.StorageRight;
         transform.localEulerAngles = Vector3.up * RotateR;
         ActiveNextEvent();

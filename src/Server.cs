@@ -7,8 +7,8 @@ using System;
 public class Server : MonoBehaviour
 {
     public static readonly string VERSION = "1.0.21";
-    public static readonly string PAY_URL = "http://203.0.113.10/tankserver_newpay2/pay/newpay/requestOrder.php";
-    private static readonly string SERVER_URL = Environment.GetEnvironmentVariable("TANK_SERVER_URL") ?? "http://203.0.113.10/tankserver_newpay2/main.php";
+    public static readonly string PAY_URL = "https://203.0.113.10/tankserver_newpay2/pay/newpay/requestOrder.php";
+    private static readonly string SERVER_URL = Environment.GetEnvironmentVariable("TANK_SERVER_URL") ?? "https://203.0.113.10/tankserver_newpay2/main.php";
     public static readonly string SIGN_KEY = "YOUR_SIGN_KEY";
 
     static Server _instance = null;
